@@ -44,10 +44,14 @@ namespace KGnLogboBD.Tests
             return cliente;
         }
 
+        // La línea llega por la salida del proceso algo después de la respuesta: se espera hasta 5 segundos.
         public bool Imprimio(string texto)
         {
-            lock (Lineas)
-                return Lineas.Exists(l => l.Contains(texto));
+            for (int i = 0; i < 50; i++, Thread.Sleep(100))
+                lock (Lineas)
+                    if (Lineas.Exists(l => l.Contains(texto)))
+                        return true;
+            return false;
         }
 
         public void Dispose()
