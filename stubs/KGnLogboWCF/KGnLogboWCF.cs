@@ -58,11 +58,16 @@ namespace KGnLogboWCF
             return tabla;
         }
 
+        private static SqliteDataAdapter Adaptador(string proveedor)
+        {
+            return new SqliteDataAdapter("SELECT * FROM " + proveedor, conexion);
+        }
+
         private static DataTable Proveedor(string proveedor)
         {
             DataTable tabla = new DataTable(proveedor);
             lock (conexion)
-                new SqliteDataAdapter("SELECT * FROM " + proveedor, conexion).FillSchema(tabla, SchemaType.Source);
+                Adaptador(proveedor).FillSchema(tabla, SchemaType.Source);
             return tabla;
         }
 
@@ -159,7 +164,7 @@ namespace KGnLogboWCF
             Llamada("AS_ApplyUpdates", ProviderName, Delta, MaxErrors);
             DataTable tabla = Proveedor(ProviderName);
             tabla.ReadXml(new MemoryStream((byte[])Delta));
-            SqliteDataAdapter adaptador = new SqliteDataAdapter("SELECT * FROM " + ProviderName, conexion);
+            SqliteDataAdapter adaptador = Adaptador(ProviderName);
             new SqliteCommandBuilder(adaptador);
             adaptador.ContinueUpdateOnError = true;
             lock (conexion)
@@ -191,7 +196,7 @@ namespace KGnLogboWCF
             Llamada("AS_RowRequest", ProviderName, Row, RequestType);
             DataTable tabla = Proveedor(ProviderName);
             lock (conexion)
-                new SqliteDataAdapter("SELECT * FROM " + ProviderName, conexion).Fill(tabla);
+                Adaptador(ProviderName).Fill(tabla);
             DataTable fila = tabla.Clone();
             DataRow encontrada = tabla.Rows.Find(Row);
             if (encontrada != null)
