@@ -10,7 +10,7 @@ namespace KGnLogboBD
     [Guid("69F78D76-97B4-4415-BCF2-062681DCAA27")]
     public interface ILogboClient
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -32,8 +32,8 @@ namespace KGnLogboBD
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -284,17 +284,17 @@ namespace KGnLogboBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
 
-            com = new ServiceWrapper<IKGnLogboWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKGnLogboWCF>(servidor, puerto).Channel;
         }
 
         #region INTERFAZ
