@@ -89,7 +89,7 @@ namespace KGnLogboBD
                 Params = "";
 
             object[] parameters;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 parameters = (Object[])Params;
             else
             {
@@ -304,9 +304,8 @@ namespace KGnLogboBD
             try
             {
                 g_data_in = p_data_in;
-                object[] datos_in = (object[])p_data_in;
                 object[] datos_out;
-                int Result = com.ProgramLogin(datos_in, out datos_out, out p_txtError);
+                int Result = com.ProgramLogin((object[])p_data_in, out datos_out, out p_txtError);
                 p_data_out = datos_out;
                 return Result;
             }
@@ -375,8 +374,7 @@ namespace KGnLogboBD
         {
             try
             {
-                DateTime res = com.BuscarFechaServidor();
-                return res;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -401,7 +399,6 @@ namespace KGnLogboBD
             try
             {
                 com.ActualizarSalidas(pStCodProg);
-                return;
             }
             catch (FaultException ex)
             {
@@ -425,13 +422,10 @@ namespace KGnLogboBD
         {
             try
             {
-                object[] pDataIN;
-                pDataIN = (object[])pArrPrograma;
                 object[] pDataOUT2;
 
-                com.BuscarPathProgramaArreglo(pDataIN, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
                 pDataOUT = pDataOUT2;
-                return;
             }
             catch (FaultException ex)
             {
@@ -455,13 +449,7 @@ namespace KGnLogboBD
         {
             try
             {
-                int resultado;
-                object[] datos;
-
-                datos = (object[])pDataIN;
-                resultado = com.GenerarRMT(datos);
-
-                return resultado;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -485,11 +473,7 @@ namespace KGnLogboBD
         {
             try
             {
-                object[] datos;
-                datos = (object[])pDataIN;
-                com.AsignaEmpresa(datos);
-
-                return;
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -513,11 +497,10 @@ namespace KGnLogboBD
         {
             try
             {
-                object[] datos2, datos;
+                object[] datos2;
                 int Result;
                 
-                datos = (object[])pDataIN;
-                Result = com.EjecutarSQL(datos, out datos2, out pStError);
+                Result = com.EjecutarSQL((object[])pDataIN, out datos2, out pStError);
                 pDataOUT = datos2;
                 
                 return Result;
@@ -529,11 +512,10 @@ namespace KGnLogboBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] datos2, datos;
+                object[] datos2;
                 int Result;
 
-                datos = (object[])pDataIN;
-                Result = com.EjecutarSQL(datos, out datos2, out pStError);
+                Result = com.EjecutarSQL((object[])pDataIN, out datos2, out pStError);
                 pDataOUT = datos2;
 
                 return Result;
@@ -541,11 +523,10 @@ namespace KGnLogboBD
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] datos2, datos;
+                object[] datos2;
                 int Result;
 
-                datos = (object[])pDataIN;
-                Result = com.EjecutarSQL(datos, out datos2, out pStError);
+                Result = com.EjecutarSQL((object[])pDataIN, out datos2, out pStError);
                 pDataOUT = datos2;
 
                 return Result;
