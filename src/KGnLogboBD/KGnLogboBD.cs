@@ -382,11 +382,11 @@ namespace KGnLogboBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException((ex.GetType().FullName + "  " + Message));
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException((ex.GetType().FullName + "  " + Message));
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -406,11 +406,11 @@ namespace KGnLogboBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException((ex.GetType().FullName + "  " + Message));
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException((ex.GetType().FullName + "  " + Message));
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -433,11 +433,11 @@ namespace KGnLogboBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException((ex.GetType().FullName + "  " + Message));
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException((ex.GetType().FullName + "  " + Message));
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -457,11 +457,11 @@ namespace KGnLogboBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException((ex.GetType().FullName + "  " + Message));
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException((ex.GetType().FullName + "  " + Message));
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -481,11 +481,11 @@ namespace KGnLogboBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException((ex.GetType().FullName + "  " + Message));
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException((ex.GetType().FullName + "  " + Message));
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
